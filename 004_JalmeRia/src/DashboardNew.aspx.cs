@@ -1,0 +1,270 @@
+using BusinessLogic.User;
+using BusinessObject.User;
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Linq;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+using System.Data;
+using System.Data.OleDb;
+using System.Data.SqlClient;
+using System.Web.Script.Serialization;
+using System.Web.Services;
+
+namespace JalmeRia
+{
+    public partial class DashboardNew : System.Web.UI.Page
+    {
+        DashboardBO objBO = new DashboardBO();
+        DashboardBAL objBAL = new DashboardBAL();
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (Session["AccId"] == null || Session["AccId"].ToString() == "" || Session["RoleId"] == null||Session["displayInterval"] == null)
+            {
+                Response.Redirect("~/Login.aspx");
+            }
+            if (!IsPostBack)
+            {
+                hdInterval.Value = Session["displayInterval"].ToString();
+                Session["accesskey"] = "ACCESS_KEY_PLACEHOLDER";
+         
+                bindLableValues();
+                 
+                bindDistrict();
+                
+                bindgrvDashboard(Session["username"].ToString(), Session["accesskey"].ToString(), null);
+            }
+        }
+
+
+
+        protected void BindrptMarkersData()
+        {
+            DataTable dt = new DataTable();
+            if (ddldistrict.SelectedIndex > 0)
+            {
+                objBO.mode = 4;
+                objBO.username = Session["username"].ToString();
+                objBO.accesskey = Session["accesskey"].ToString();
+                objBO.distId = Convert.ToInt32(ddldistrict.SelectedValue);
+
+            }
+            else
+            {
+                objBO.mode = 3;
+                objBO.username = Session["username"].ToString();
+                objBO.accesskey = Session["accesskey"].ToString();
+            }
+            dt = objBAL.BindrptMarkersData(objBO);
+            if (dt.Rows.Count > 0)
+            {
+                rptMarkers.DataSource = dt;
+                rptMarkers.DataBind();
+                this.Page.ClientScript.RegisterStartupScript(this.GetType(), "CallMyFunction", "GroupMap()", true);
+            }
+            else
+            {
+                rptMarkers.DataSource = null;
+                rptMarkers.DataBind();
+            }
+
+
+        }
+        public void bindDistrict()
+        {
+            ddldistrict.Items.Clear();
+            objBO.mode = 2;
+            objBO.username = Session["username"].ToString();
+            objBO.accesskey = Session["accesskey"].ToString();
+            DataTable dt = objBAL.BindrptMarkersData(objBO);
+            if (dt.Rows.Count > 0)
+            {
+                ddldistrict.DataSource = dt;
+                ddldistrict.DataValueField = "PK_districtid";
+                ddldistrict.DataTextField = "district_name";
+                ddldistrict.DataBind();
+
+            }
+            ddldistrict.Items.Insert(0, new System.Web.UI.WebControls.ListItem("All District", "0"));
+        }
+
+        public void bindLableValues() {
+            objBO.mode = 8;
+            objBO.username = Session["username"].ToString();
+            objBO.accesskey = Session["accesskey"].ToString();
+          
+
+            DataTable dt = objBAL.BindrptMarkersData(objBO);
+            if (dt.Rows.Count > 0)
+            {
+                lblemsogpsFalse.InnerText = "EMSO GPS InActive " + dt.Rows[0]["EMSOGPSFalse"].ToString();
+                lblemsogpsTrue.InnerText = "EMSO GPS Active " + dt.Rows[0]["EMSOGPSTrue"].ToString();
+
+                lblpilotgpsFalse.InnerText = "Pilot GPS InActive " + dt.Rows[0]["PilotGPSFalse"].ToString();
+                lblpilotgpsTrue.InnerText = "Pilot GPS Active " + dt.Rows[0]["PilotGPSTrue"].ToString();
+
+
+
+            }
+        }
+        public void bindgrvDashboard(string username, string accesskey, string distname)
+        {
+            objBO.mode = 1;
+            objBO.username = Session["username"].ToString();
+            objBO.accesskey = Session["accesskey"].ToString();
+            objBO.distName = ddldistrict.SelectedItem.Text;
+            DataTable dt = objBAL.BindrptMarkersData(objBO);
+            if (dt.Rows.Count > 0)
+            {
+                grvDashboard.DataSource = dt;
+                grvDashboard.DataBind();
+            }
+            else
+            {
+                grvDashboard.DataSource = null;
+                grvDashboard.DataBind();
+            }
+
+        }
+
+        protected void grvDashboard_PreRender(object sender, EventArgs e)
+        {
+            if (grvDashboard.Rows.Count > 0)
+            {
+                // This replaces <td> with <th> and adds the scope attribute
+                grvDashboard.UseAccessibleHeader = true;
+
+                // This will add the <thead> and <tbody> elements
+                grvDashboard.HeaderRow.TableSection = TableRowSection.TableHeader;
+
+                // This adds the <tfoot> element. 
+                grvDashboard.FooterRow.TableSection = TableRowSection.TableFooter;
+            }
+        }
+
+        protected void ddldistrict_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            bindgrvDashboard(Session["username"].ToString(), Session["accesskey"].ToString(), ddldistrict.SelectedItem.Text);
+        }
+        private static DataSet GetData(SqlCommand cmd)
+        {
+            string strConnString = ConfigurationManager.ConnectionStrings["constr"].ConnectionString;
+            using (SqlConnection con = new SqlConnection(strConnString))
+            {
+                using (SqlDataAdapter sda = new SqlDataAdapter())
+                {
+                    cmd.CommandTimeout = 10000;
+                    cmd.Connection = con;
+                    sda.SelectCommand = cmd;
+                    using (DataSet dt = new DataSet())
+                    {
+                        sda.Fill(dt);
+                        return dt;
+                    }
+                }
+            }
+        }
+
+        public class VehicleGroupMap
+        {
+            public string AmbNo;
+            public string AmbLng;
+            public string AmbLat;
+            public string AmbStatus;
+        }
+
+
+        [WebMethod]
+        public static VehicleGroupMap[] VehicleGroupMapData(string distId)
+        {
+
+            string Query = "";
+            Query = "proc_API_MEMsLiveAmbulanceDashboard";
+            SqlCommand cmd2 = new SqlCommand(Query);
+            cmd2.CommandType = CommandType.StoredProcedure;
+            cmd2.Parameters.Clear();
+            cmd2.Parameters.AddWithValue("@mode", 6);
+            cmd2.Parameters.AddWithValue("@distName", distId);
+
+            DataSet ds = GetData(cmd2);
+            List<VehicleGroupMap> orderIds = new List<VehicleGroupMap>();
+
+            if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
+            {
+                foreach (DataRow row in ds.Tables[0].Rows)
+                {
+                    VehicleGroupMap obj = new VehicleGroupMap();
+                    obj.AmbNo = row["AmbNo"].ToString();
+                    obj.AmbLat = row["AmbLat"].ToString();
+                    obj.AmbLng = row["AmbLng"].ToString();
+                    obj.AmbStatus = row["AmbStatus"].ToString();
+                    orderIds.Add(obj);
+                }
+            }
+
+            return orderIds.ToArray();
+        }
+
+        public class APIsVehicleGroupMap
+        {
+            public string latitude;
+            public string longitude;
+            public string color;
+            public string speed;
+            public string display1;
+            public string datetim;
+            public string counts;
+            public string vehicleName;
+            public string distance;
+            public string display2;
+            public string vehicleType;
+        }
+        [WebMethod]
+        public static APIsVehicleGroupMap[] APIsVehicleGroupMapData(string username1, string accesskey1, int mode, int district)
+        {
+
+            string Query = "";
+            Query = "proc_API_MEMsLiveAmbulanceDashboard";
+            SqlCommand cmd2 = new SqlCommand(Query);
+            cmd2.CommandType = CommandType.StoredProcedure;
+            cmd2.Parameters.Clear();
+            cmd2.Parameters.AddWithValue("@mode", mode);
+            cmd2.Parameters.AddWithValue("@username", username1);
+            cmd2.Parameters.AddWithValue("@accesskey", accesskey1);
+            cmd2.Parameters.AddWithValue("@distId", district);
+
+
+            DataSet ds = GetData(cmd2);
+
+            List<APIsVehicleGroupMap> orderIds = new List<APIsVehicleGroupMap>();
+
+
+            if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
+            {
+                foreach (DataRow row in ds.Tables[0].Rows)
+                {
+                    APIsVehicleGroupMap obj = new APIsVehicleGroupMap();
+
+                    obj.display2 = row["display2"].ToString();
+                    obj.latitude = row["latitude"].ToString();
+                    obj.longitude = row["longitude"].ToString();
+                    obj.color = row["color"].ToString();
+                    obj.speed = row["speed"].ToString();
+                    obj.display1 = row["display1"].ToString();
+                    obj.datetim = row["datetim"].ToString();
+                    obj.counts = row["counts"].ToString();
+                    obj.vehicleName = row["vehicleName"].ToString();
+                    obj.distance = row["distance"].ToString();
+                    obj.vehicleType = row["vehicleType"].ToString();
+
+                    orderIds.Add(obj);
+                }
+            }
+
+            return orderIds.ToArray();
+        }
+    }
+}
