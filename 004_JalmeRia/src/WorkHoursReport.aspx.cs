@@ -251,7 +251,7 @@ namespace JalmeRia
             //opening the document for adding pdf content
             document.Open();
             //creating table to disply data in a table
-            Table datatable = new Table(_NoOfColumns, _NoOfRows);
+            iTextSharp.text.Table datatable = new iTextSharp.text.Table(_NoOfColumns, _NoOfRows);
             datatable.BorderWidth = 1;
             datatable.Width = 90;
             datatable.Padding = 1;
@@ -262,8 +262,8 @@ namespace JalmeRia
                 //Header
                 Cell cell = new Cell();
                 Chunk chunk = new Chunk();
-                cell.BackgroundColor = new iTextSharp.text.Color(ColorTranslator.FromHtml("#99ffcc"));
-                iTextSharp.text.Font font = FontFactory.GetFont(FontFactory.HELVETICA, 14, iTextSharp.text.Font.BOLD, iTextSharp.text.Color.BLACK);
+                cell.BackgroundColor = new BaseColor(ColorTranslator.FromHtml("#99ffcc"));
+                iTextSharp.text.Font font = FontFactory.GetFont(FontFactory.HELVETICA, 14, iTextSharp.text.Font.BOLD, BaseColor.Black);
                 chunk = new Chunk(dts.Columns[i].ColumnName, font);
                 cell.Add(chunk);
                 datatable.AddCell(cell);
@@ -277,11 +277,11 @@ namespace JalmeRia
                     // Alternates grey and white rows, with the first data row grey.
                     if (i % 2 == 0)
                     {
-                        cell.BackgroundColor = new iTextSharp.text.Color(ColorTranslator.FromHtml("#cccccc"));
+                        cell.BackgroundColor = new BaseColor(ColorTranslator.FromHtml("#cccccc"));
                     }
                     else
                     {
-                        cell.BackgroundColor = new iTextSharp.text.Color(ColorTranslator.FromHtml("#ffffff"));
+                        cell.BackgroundColor = new BaseColor(ColorTranslator.FromHtml("#ffffff"));
                     }
                     iTextSharp.text.Font font = FontFactory.GetFont(FontFactory.HELVETICA, 12);
                     Chunk chunk = new Chunk(dts.Rows[i][j].ToString(), font);
