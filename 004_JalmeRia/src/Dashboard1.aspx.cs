@@ -33,6 +33,7 @@ namespace JalmeRia
                 bindDistrict(); fetchCount();
                 
                 bindgrvDashboard(Session["username"].ToString(), Session["accesskey"].ToString(), null);
+                BindrptMarkersData();
             }
         }
 
@@ -163,6 +164,8 @@ namespace JalmeRia
         protected void ddldistrict_SelectedIndexChanged(object sender, EventArgs e)
         {
             bindgrvDashboard(Session["username"].ToString(), Session["accesskey"].ToString(), ddldistrict.SelectedItem.Text);
+            bindDistrictWiseVehicleCount(ddldistrict.SelectedItem.Text);
+            BindrptMarkersData();
         }
         private static DataSet GetData(SqlCommand cmd)
         {

@@ -36,6 +36,7 @@ namespace JalmeRia
                 bindDistrict();
                 
                 bindgrvDashboard(Session["username"].ToString(), Session["accesskey"].ToString(), null);
+                BindrptMarkersData();
             }
         }
 
@@ -148,6 +149,7 @@ namespace JalmeRia
         protected void ddldistrict_SelectedIndexChanged(object sender, EventArgs e)
         {
             bindgrvDashboard(Session["username"].ToString(), Session["accesskey"].ToString(), ddldistrict.SelectedItem.Text);
+            BindrptMarkersData();
         }
         private static DataSet GetData(SqlCommand cmd)
         {

@@ -191,8 +191,7 @@ namespace JalmeRia
             Response.Buffer = true;
             Response.AddHeader("content-disposition", string.Format("attachment; filename={0}", "WorkHourReport" + regdname));
             Response.ContentType = contentType;
-            // With no prior successful search this cast yields null and the column loop throws;
-            // only the PDF handler checks for null first.
+            // Both export handlers call this only when a report is stored.
             DataTable dt11 = (DataTable)this.ViewState["dt"];
 
             string tab = string.Empty;
@@ -219,8 +218,11 @@ namespace JalmeRia
         }
         protected void imgxls_Click(object sender, ImageClickEventArgs e)
         {
-
-            Download_File("excelfile");
+            DataTable xlsTable = (DataTable)this.ViewState["dt"];
+            if (xlsTable != null && xlsTable.Rows.Count > 0)
+            {
+                Download_File("excelfile");
+            }
         }
         public void GetPdf(DataTable dts, string name)
         {
@@ -328,14 +330,14 @@ namespace JalmeRia
                 objBO.district = ddldistrict.SelectedItem.Text;
                 objBO.mode = 2;
                 DataTable dt = objBAL.bindData(objBO);
+                ddlEmployee.Visible = false;
+                ddlEmployee.Items.Clear();
                 if (dt.Rows.Count > 0)
                 {
                     ddlEmployee.DataSource = dt;
                     ddlEmployee.DataValueField = "id";
                     ddlEmployee.DataTextField = "name";
                     ddlEmployee.DataBind();
-                    // ddlEmployee is never cleared before rebinding, so with no employees for a
-                    // district the previous district's entries remain.
                     ddlEmployee.Items.Insert(0, "Select Employee");
                     if (dt.Rows.Count > 1)
                     {
