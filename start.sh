@@ -12,6 +12,11 @@ if [ "$1" = stop ]; then
     for p in fastcgi stub mysqld; do stop $p; done
     exit 0
 fi
+if (echo > /dev/tcp/127.0.0.1/8080) 2>/dev/null; then
+    dotnet build -v q -nologo 004_JalmeRia > "$RUN/site-build.log"
+    echo "JalmeRia (already running): http://127.0.0.1:8080/Login.aspx"
+    exit 0
+fi
 wait_port() { for i in $(seq 60); do (echo > /dev/tcp/127.0.0.1/$1) 2>/dev/null && return 0; sleep 1; done; echo "port $1 did not open" >&2; exit 1; }
 
 if [ ! -d "$RUN/db" ]; then
