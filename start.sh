@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Starts MariaDB (loading 003_DataAccess/sql/JalmeRia.sql into a new database the first time), the SQL
+# Starts MariaDB (a new database the first time; 003_DataAccess/sql/JalmeRia.sql adds what is missing), the SQL
 # Server stand-in (stubs/SqlServer), fastcgi-mono-server4 and nginx, all in the background, state in run/.
 # ./start.sh stop ends them.
 set -e
@@ -21,12 +21,11 @@ wait_port() { for i in $(seq 60); do (echo > /dev/tcp/127.0.0.1/$1) 2>/dev/null 
 
 if [ ! -d "$RUN/db" ]; then
     mariadb-install-db --no-defaults --datadir="$RUN/db" --user=root --auth-root-authentication-method=socket > "$RUN/mysqld-install.log"
-    NEW=1
 fi
 mariadbd --no-defaults --datadir="$RUN/db" --socket="$RUN/mysqld.sock" --port=3307 --bind-address=127.0.0.1 \
     --user=root --pid-file="$RUN/mysqld.pid" > "$RUN/mysqld.log" 2>&1 &
 wait_port 3307
-[ -n "$NEW" ] && mariadb --socket="$RUN/mysqld.sock" -uroot < 003_DataAccess/sql/JalmeRia.sql
+mariadb --socket="$RUN/mysqld.sock" -uroot < 003_DataAccess/sql/JalmeRia.sql
 
 dotnet build -c Release -v q -nologo stubs/SqlServer > "$RUN/stub-build.log"
 TDS_PORT=14330 MARIADB_HOST=127.0.0.1 MARIADB_PORT=3307 nohup dotnet stubs/SqlServer/bin/Release/net10.0/SqlServer.dll > "$RUN/stub.log" 2>&1 &
