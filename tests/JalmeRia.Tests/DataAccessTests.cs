@@ -51,6 +51,9 @@ CREATE OR REPLACE PROCEDURE test_fail() BEGIN SIGNAL SQLSTATE '45000' SET MESSAG
             Assert.Equal(7, new dbHelper().Return_Int_SP_WithParam("test_two_sets", pars));
             Assert.Equal("7", new dbHelper().Return_string_SP_WithParam("test_two_sets", pars));
             Assert.Equal("7", dbHelperStatic.Return_string_SP_WithParam("test_two_sets", pars));
+            // Without parameters the procedure's n arrives as NULL.
+            Assert.Equal("first", new dbHelper().Return_SP_WithOutParam("test_two_sets").Rows[0]["b"]);
+            Assert.Equal("", new dbHelper().Return_string_SP_WithOutParam("test_two_sets"));
         }
 
         [Fact]
