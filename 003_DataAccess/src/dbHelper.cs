@@ -297,6 +297,7 @@ namespace DataAccess
             }
             catch (Exception)
             {
+                throw;
             }
             finally
             {

@@ -70,7 +70,7 @@ namespace JalmeRia
             }
             else
             {
-                lblTotal.Text = "Total 937";
+                lblTotal.Text = "Total 0";
                 lblAvailable.Text = "Available 0";
                 lblBusy.Text = "Busy 0";
                 lblUnderMaintenance.Text = "UnderMaintenance 0";
@@ -195,9 +195,13 @@ namespace JalmeRia
         }
 
 
-        [WebMethod]
+        [WebMethod(EnableSession = true)]
         public static VehicleGroupMap[] VehicleGroupMapData(string distId)
         {
+            if (HttpContext.Current.Session["AccId"] == null || HttpContext.Current.Session["AccId"].ToString() == "" || HttpContext.Current.Session["RoleId"] == null)
+            {
+                throw new UnauthorizedAccessException();
+            }
 
             string Query = "";
             Query = "proc_API_MEMsLiveAmbulanceDashboard";
@@ -240,9 +244,13 @@ namespace JalmeRia
             public string display2;
             public string vehicleType;
         }
-        [WebMethod]
+        [WebMethod(EnableSession = true)]
         public static APIsVehicleGroupMap[] APIsVehicleGroupMapData(string username1, string accesskey1, int mode,int district)
         {
+            if (HttpContext.Current.Session["AccId"] == null || HttpContext.Current.Session["AccId"].ToString() == "" || HttpContext.Current.Session["RoleId"] == null)
+            {
+                throw new UnauthorizedAccessException();
+            }
 
             string Query = "";
             Query = "proc_API_MEMsLiveAmbulanceDashboard";

@@ -179,9 +179,13 @@ namespace JalmeRia
         }
 
 
-        [WebMethod]
+        [WebMethod(EnableSession = true)]
         public static VehicleGroupMap[] VehicleGroupMapData(string distId)
         {
+            if (HttpContext.Current.Session["AccId"] == null || HttpContext.Current.Session["AccId"].ToString() == "" || HttpContext.Current.Session["RoleId"] == null)
+            {
+                throw new UnauthorizedAccessException();
+            }
 
             string Query = "";
             Query = "proc_API_MEMsLiveAmbulanceDashboard";
@@ -224,9 +228,13 @@ namespace JalmeRia
             public string display2;
             public string vehicleType;
         }
-        [WebMethod]
+        [WebMethod(EnableSession = true)]
         public static APIsVehicleGroupMap[] APIsVehicleGroupMapData(string username1, string accesskey1, int mode, int district)
         {
+            if (HttpContext.Current.Session["AccId"] == null || HttpContext.Current.Session["AccId"].ToString() == "" || HttpContext.Current.Session["RoleId"] == null)
+            {
+                throw new UnauthorizedAccessException();
+            }
 
             string Query = "";
             Query = "proc_API_MEMsLiveAmbulanceDashboard";

@@ -140,15 +140,15 @@ namespace JalmeRia
                 grvReport.DataSource = dt;
                 grvReport.DataBind();
                 // The ViewState copy is what both export buttons read, so an export reflects the
-                // last successful Go rather than the current filter values.
+                // last Go rather than the current filter values.
                 this.ViewState["dt"] = dt;
             }
             else
             {
-                // An empty result does not clear ViewState["dt"], so earlier rows stay exportable
-                // after a search that returns nothing.
+                // An empty result clears ViewState["dt"], so earlier rows are not exported for it.
                 grvReport.DataSource = null;
                 grvReport.DataBind();
+                this.ViewState["dt"] = null;
             }
         }
         protected void grvReport_PreRender(object sender, EventArgs e)

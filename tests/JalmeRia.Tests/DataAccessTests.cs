@@ -87,6 +87,8 @@ CREATE OR REPLACE PROCEDURE test_fail() BEGIN SIGNAL SQLSTATE '45000' SET MESSAG
             }
             new dbHelper().BulkInsert(table, 5, "vehicles");
             Assert.Equal(12L, Db.Run("SELECT COUNT(*) FROM vehicles WHERE VehicleName LIKE 'BK-%' AND LastReceived >= '2026-12-04 10:00:00'"));
+            // A failed copy reaches the caller.
+            Assert.ThrowsAny<Exception>(() => new dbHelper().BulkInsert(table, 5, "no_such_table"));
         }
 
         [Fact]

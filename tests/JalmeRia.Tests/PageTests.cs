@@ -73,6 +73,14 @@ namespace JalmeRia.Tests
             Assert.DoesNotContain("MH-03", json);
             json = site.PageMethod("Dashboard1.aspx/APIsVehicleGroupMapData", "{\"username1\":\"tester\",\"accesskey1\":\"k\",\"mode\":3,\"district\":0}");
             Assert.Contains("\"vehicleName\":\"MH-03\"", json);
+
+            // Without a signed-in session the methods answer no vehicles.
+            var anonymous = new Site();
+            foreach (var page in new[] { "Dashboard1.aspx", "DashboardNew.aspx" })
+            {
+                Assert.DoesNotContain("MH-03", anonymous.PageMethod(page + "/VehicleGroupMapData", "{\"distId\":\"2\"}"));
+                Assert.DoesNotContain("MH-03", anonymous.PageMethod(page + "/APIsVehicleGroupMapData", "{\"username1\":\"x\",\"accesskey1\":\"k\",\"mode\":3,\"district\":0}"));
+            }
         }
 
         [Fact]
@@ -130,6 +138,10 @@ namespace JalmeRia.Tests
         {
             var site = Site.SignedIn();
             site.Get("WorkHoursReport.aspx");
+            site.PostBack(("imgxls.x", "5"), ("imgxls.y", "5"));
+            Assert.Contains("Work Hours Report", site.Html);
+            // A search with rows, then one without: the export must not send the earlier rows.
+            site.PostBack(("txtsdate", "2026-12-01"), ("ddlstime", "00:00"), ("txtedate", "2026-12-05"), ("ddletime", "00:00"), ("btnGo", "Go"));
             site.PostBack(("txtsdate", "2025-01-01"), ("ddlstime", "00:00"), ("txtedate", "2025-01-02"), ("ddletime", "00:00"), ("btnGo", "Go"));
             site.PostBack(("imgxls.x", "5"), ("imgxls.y", "5"));
             Assert.Equal(HttpStatusCode.OK, site.Response.StatusCode);
