@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Starts MariaDB (a new database the first time; 003_DataAccess/sql/JalmeRia.sql adds what is missing), the SQL
+# Starts MariaDB (a new database the first time; DataAccess/sql/JalmeRia.sql adds what is missing), the SQL
 # Server stand-in (stubs/SqlServer), fastcgi-mono-server4 and nginx, all in the background, state in run/.
 # ./start.sh stop ends them.
 set -e
@@ -13,7 +13,7 @@ if [ "$1" = stop ]; then
     exit 0
 fi
 if (echo > /dev/tcp/127.0.0.1/8080) 2>/dev/null; then
-    dotnet build -v q -nologo 004_JalmeRia > "$RUN/site-build.log"
+    dotnet build -v q -nologo JalmeRia > "$RUN/site-build.log"
     echo "JalmeRia (already running): http://127.0.0.1:8080/Login.aspx"
     exit 0
 fi
@@ -25,15 +25,15 @@ fi
 mariadbd --no-defaults --datadir="$RUN/db" --socket="$RUN/mysqld.sock" --port=3307 --bind-address=127.0.0.1 \
     --user=root --pid-file="$RUN/mysqld.pid" > "$RUN/mysqld.log" 2>&1 &
 wait_port 3307
-mariadb --socket="$RUN/mysqld.sock" -uroot < 003_DataAccess/sql/JalmeRia.sql
+mariadb --socket="$RUN/mysqld.sock" -uroot < DataAccess/sql/JalmeRia.sql
 
 dotnet build -c Release -v q -nologo stubs/SqlServer > "$RUN/stub-build.log"
 TDS_PORT=14330 MARIADB_HOST=127.0.0.1 MARIADB_PORT=3307 nohup dotnet stubs/SqlServer/bin/Release/net10.0/SqlServer.dll > "$RUN/stub.log" 2>&1 &
 echo $! > "$RUN/stub.pid"
 wait_port 14330
 
-dotnet build -v q -nologo 004_JalmeRia > "$RUN/site-build.log"
-MONO_IOMAP=all nohup fastcgi-mono-server4 /applications=/:"$ROOT/004_JalmeRia" /socket=tcp:127.0.0.1:9000 > "$RUN/fastcgi.log" 2>&1 &
+dotnet build -v q -nologo JalmeRia > "$RUN/site-build.log"
+MONO_IOMAP=all nohup fastcgi-mono-server4 /applications=/:"$ROOT/JalmeRia" /socket=tcp:127.0.0.1:9000 > "$RUN/fastcgi.log" 2>&1 &
 echo $! > "$RUN/fastcgi.pid"
 wait_port 9000
 nginx -p "$ROOT" -c nginx.conf

@@ -1,6 +1,6 @@
 -- JalmeRia database for MariaDB: the tables and the stored procedures that the data layer and the
 -- pages call. Each procedure's parameters are named as the callers' SqlParameters without '@'.
--- Values reach SQL only as parameters. Load it with: mariadb < 003_DataAccess/sql/JalmeRia.sql
+-- Values reach SQL only as parameters. Load it with: mariadb < DataAccess/sql/JalmeRia.sql
 
 CREATE DATABASE IF NOT EXISTS JalmeRia CHARACTER SET utf8mb4;
 USE JalmeRia;
