@@ -38,18 +38,12 @@ namespace DataAccess
             try
             {
                 con.Open();
-                // One scratch parameter is reused for every entry; AddWithValue builds a fresh
-                // parameter each time, so entries do not share state.
-                SqlParameter sqlp = new SqlParameter();
                 SqlCommand cmd = new SqlCommand(spname, con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 // A null array throws here; an empty array runs the procedure with no parameters.
                 for (int i = 0; i < par.Length; i++)
                 {
-                    sqlp.ParameterName = par[i].ParameterName;
-                    sqlp.Value = par[i].Value;
-
-                    cmd.Parameters.AddWithValue(sqlp.ParameterName, sqlp.Value);
+                    cmd.Parameters.AddWithValue(par[i].ParameterName, par[i].Value);
                 }
                 // CommandTimeout is in seconds, so 10000 is about 2 hours 46 minutes.
                 cmd.CommandTimeout = 10000;
@@ -81,7 +75,6 @@ namespace DataAccess
             {
 
                 con.Open();
-                SqlParameter sqlp = new SqlParameter();
                 SqlCommand cmd = new SqlCommand(spname, con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 SqlDataAdapter sda = new SqlDataAdapter(cmd);
@@ -103,28 +96,19 @@ namespace DataAccess
 
         }
         /// <summary>
-        /// Runs a procedure that returns no rows. Direction and type are copied onto the scratch
-        /// parameter, but only name and value reach the command, so every parameter is sent as
-        /// input.
+        /// Runs a procedure that returns no rows. Only each parameter's name and value reach the
+        /// command, so every parameter is sent as input.
         /// </summary>
         public void NonRturn_SP_WithParam(string spname, SqlParameter[] par)
         {
             try
             {
                 con.Open();
-                SqlParameter sqlp = new SqlParameter();
                 SqlCommand cmd = new SqlCommand(spname, con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 for (int i = 0; i < par.Length; i++)
                 {
-                    sqlp.ParameterName = par[i].ParameterName;
-                    sqlp.Value = par[i].Value;
-                    sqlp.Direction = par[i].Direction;
-                    if (par[i].Direction == ParameterDirection.InputOutput)
-                    {
-                        sqlp.SqlDbType = par[i].SqlDbType;
-                    }
-                    cmd.Parameters.AddWithValue(sqlp.ParameterName, sqlp.Value);
+                    cmd.Parameters.AddWithValue(par[i].ParameterName, par[i].Value);
                 }
                 cmd.ExecuteNonQuery();
             }
@@ -147,20 +131,15 @@ namespace DataAccess
             try
             {
                 con.Open();
-                SqlParameter sqlp = new SqlParameter();
                 SqlCommand cmd = new SqlCommand(spname, con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 for (int i = 0; i < par.Length; i++)
                 {
-                    sqlp.ParameterName = par[i].ParameterName;
-                    sqlp.Value = par[i].Value;
-                    cmd.Parameters.AddWithValue(sqlp.ParameterName, sqlp.Value);
+                    cmd.Parameters.AddWithValue(par[i].ParameterName, par[i].Value);
                 }
 
                 // No CommandTimeout is set here, so the default of 30 seconds applies.
-                int count = Convert.ToInt32(cmd.ExecuteScalar());
-
-                return count;
+                return Convert.ToInt32(cmd.ExecuteScalar());
             }
             catch (Exception x)
             {
@@ -181,13 +160,9 @@ namespace DataAccess
             try
             {
                 con.Open();
-                SqlParameter sqlp = new SqlParameter();
                 SqlCommand cmd = new SqlCommand(spname, con);
                 cmd.CommandType = CommandType.StoredProcedure;
-                SqlDataAdapter sda = new SqlDataAdapter(cmd);
-                string count = Convert.ToString(cmd.ExecuteScalar());
-
-                return count;
+                return Convert.ToString(cmd.ExecuteScalar());
             }
             catch (Exception x)
             {
@@ -208,11 +183,8 @@ namespace DataAccess
             int returnValue = 0;
             try
             {
-                SqlCommand cmd = null;
                 con.Open();
-                cmd = new SqlCommand(query, this.con);
-                cmd.Connection = this.con;
-                cmd.CommandText = query;
+                SqlCommand cmd = new SqlCommand(query, this.con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 //Add all the paramters
                 foreach (SqlParameter parameter in sqlQuery)
@@ -242,19 +214,14 @@ namespace DataAccess
             try
             {
                 con.Open();
-                SqlParameter sqlp = new SqlParameter();
                 SqlCommand cmd = new SqlCommand(spname, con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 for (int i = 0; i < par.Length; i++)
                 {
-                    sqlp.ParameterName = par[i].ParameterName;
-                    sqlp.Value = par[i].Value;
-                    cmd.Parameters.AddWithValue(sqlp.ParameterName, sqlp.Value);
+                    cmd.Parameters.AddWithValue(par[i].ParameterName, par[i].Value);
                 }
 
-                string returnvalue = Convert.ToString(cmd.ExecuteScalar());
-
-                return returnvalue;
+                return Convert.ToString(cmd.ExecuteScalar());
             }
             catch (Exception x)
             {
@@ -314,14 +281,11 @@ namespace DataAccess
             try
             {
                 con.Open();
-                SqlParameter sqlp = new SqlParameter();
                 SqlCommand cmd = new SqlCommand(spname, con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 for (int i = 0; i < par.Length; i++)
                 {
-                    sqlp.ParameterName = par[i].ParameterName;
-                    sqlp.Value = par[i].Value;
-                    cmd.Parameters.AddWithValue(sqlp.ParameterName, sqlp.Value);
+                    cmd.Parameters.AddWithValue(par[i].ParameterName, par[i].Value);
                 }
                 cmd.CommandTimeout = 10000;
                 SqlDataAdapter sda = new SqlDataAdapter(cmd);

@@ -23,14 +23,11 @@ namespace DataAccess
             try
             {
                 con.Open();
-                SqlParameter sqlp = new SqlParameter();
                 SqlCommand cmd = new SqlCommand(spname, con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 for (int i = 0; i < par.Length; i++)
                 {
-                    sqlp.ParameterName = par[i].ParameterName;
-                    sqlp.Value = par[i].Value;
-                    cmd.Parameters.AddWithValue(sqlp.ParameterName, sqlp.Value);
+                    cmd.Parameters.AddWithValue(par[i].ParameterName, par[i].Value);
                 }
                 cmd.CommandTimeout = 10000;
                 SqlDataAdapter sda = new SqlDataAdapter(cmd);
@@ -59,14 +56,11 @@ namespace DataAccess
             try
             {
                 con.Open();
-                SqlParameter sqlp = new SqlParameter();
                 SqlCommand cmd = new SqlCommand(spname, con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 for (int i = 0; i < par.Length; i++)
                 {
-                    sqlp.ParameterName = par[i].ParameterName;
-                    sqlp.Value = par[i].Value;
-                    cmd.Parameters.AddWithValue(sqlp.ParameterName, sqlp.Value);
+                    cmd.Parameters.AddWithValue(par[i].ParameterName, par[i].Value);
                 }
                 cmd.CommandTimeout = 10000;
                 SqlDataAdapter sda = new SqlDataAdapter(cmd);
@@ -94,17 +88,13 @@ namespace DataAccess
             try
             {
                 con.Open();
-                SqlParameter sqlp = new SqlParameter();
                 SqlCommand cmd = new SqlCommand(spname, con);
                 cmd.CommandType = CommandType.StoredProcedure;
                 for (int i = 0; i < par.Length; i++)
                 {
-                    sqlp.ParameterName = par[i].ParameterName;
-                    sqlp.Value = par[i].Value;
-                    cmd.Parameters.AddWithValue(sqlp.ParameterName, sqlp.Value);
+                    cmd.Parameters.AddWithValue(par[i].ParameterName, par[i].Value);
                 }
-                string returnvalue = Convert.ToString(cmd.ExecuteScalar());
-                return returnvalue;
+                return Convert.ToString(cmd.ExecuteScalar());
             }
             catch (Exception x)
             {
