@@ -161,10 +161,10 @@ namespace JalmeRia
                     cmd.CommandTimeout = 10000;
                     cmd.Connection = con;
                     sda.SelectCommand = cmd;
-                    using (DataSet dt = new DataSet())
+                    using (DataSet ds = new DataSet())
                     {
-                        sda.Fill(dt);
-                        return dt;
+                        sda.Fill(ds);
+                        return ds;
                     }
                 }
             }
@@ -187,16 +187,14 @@ namespace JalmeRia
                 throw new UnauthorizedAccessException();
             }
 
-            string Query = "";
-            Query = "proc_API_MEMsLiveAmbulanceDashboard";
-            SqlCommand cmd2 = new SqlCommand(Query);
+            SqlCommand cmd2 = new SqlCommand("proc_API_MEMsLiveAmbulanceDashboard");
             cmd2.CommandType = CommandType.StoredProcedure;
             cmd2.Parameters.Clear();
             cmd2.Parameters.AddWithValue("@mode", 6);
             cmd2.Parameters.AddWithValue("@distName", distId);
 
             DataSet ds = GetData(cmd2);
-            List<VehicleGroupMap> orderIds = new List<VehicleGroupMap>();
+            List<VehicleGroupMap> vehicles = new List<VehicleGroupMap>();
 
             if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
@@ -207,11 +205,11 @@ namespace JalmeRia
                     obj.AmbLat = row["AmbLat"].ToString();
                     obj.AmbLng = row["AmbLng"].ToString();
                     obj.AmbStatus = row["AmbStatus"].ToString();
-                    orderIds.Add(obj);
+                    vehicles.Add(obj);
                 }
             }
 
-            return orderIds.ToArray();
+            return vehicles.ToArray();
         }
 
         public class APIsVehicleGroupMap
@@ -236,9 +234,7 @@ namespace JalmeRia
                 throw new UnauthorizedAccessException();
             }
 
-            string Query = "";
-            Query = "proc_API_MEMsLiveAmbulanceDashboard";
-            SqlCommand cmd2 = new SqlCommand(Query);
+            SqlCommand cmd2 = new SqlCommand("proc_API_MEMsLiveAmbulanceDashboard");
             cmd2.CommandType = CommandType.StoredProcedure;
             cmd2.Parameters.Clear();
             cmd2.Parameters.AddWithValue("@mode", mode);
@@ -249,7 +245,7 @@ namespace JalmeRia
 
             DataSet ds = GetData(cmd2);
 
-            List<APIsVehicleGroupMap> orderIds = new List<APIsVehicleGroupMap>();
+            List<APIsVehicleGroupMap> vehicles = new List<APIsVehicleGroupMap>();
 
 
             if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
@@ -270,11 +266,11 @@ namespace JalmeRia
                     obj.distance = row["distance"].ToString();
                     obj.vehicleType = row["vehicleType"].ToString();
 
-                    orderIds.Add(obj);
+                    vehicles.Add(obj);
                 }
             }
 
-            return orderIds.ToArray();
+            return vehicles.ToArray();
         }
     }
 }
