@@ -5,8 +5,7 @@ using BusinessObject.User;
 namespace BusinessLogic.User
 {
     /// <summary>
-    /// Defined in this file despite the file's name; every request goes unchanged to the data
-    /// layer.
+    /// Every request goes unchanged to the data layer.
     /// </summary>
     public class workhourreportBAL
     {

@@ -83,10 +83,9 @@ namespace JalmeRia
         {
             // Date text and time value are joined and parsed with the server culture; text it
             // cannot parse throws here before any range check.
-            DateTime dt1 = Convert.ToDateTime(txtsdate.Text + " " + ddlstime.SelectedItem.Value);
-            DateTime dt2 = Convert.ToDateTime(txtedate.Text + " " + ddletime.SelectedItem.Value);
-            TimeSpan tie = dt2 - dt1;
-            double days = tie.TotalDays;
+            DateTime startTime = Convert.ToDateTime(txtsdate.Text + " " + ddlstime.SelectedItem.Value);
+            DateTime endTime = Convert.ToDateTime(txtedate.Text + " " + ddletime.SelectedItem.Value);
+            double days = (endTime - startTime).TotalDays;
             // Checks that the span is under 10 days; both fields are time-of-day values, so 2 days
             // 12:00 to 12 days 11:00 is 9.96 days and passes, while exactly 10 days does not.
             if (days < 10)
@@ -118,7 +117,7 @@ namespace JalmeRia
             {
                 // Zero is passed when no employee is chosen, and district "0" below plays the same
                 // role for "All District".
-                objBO.PEId = Convert.ToInt64(0);
+                objBO.PEId = 0;
             }
             if (ddlVehicle.SelectedIndex > 0)
             {
@@ -168,45 +167,45 @@ namespace JalmeRia
 
         private void Download_File(string FilePath)
         {
-            string regdname = string.Empty;
+            string extension = string.Empty;
             string contentType = string.Empty;
             switch (FilePath)
             {
                 // No button here asks for "wordfile"; an unmatched key leaves the extension and
                 // content type empty.
                 case "wordfile":
-                    regdname = "_.doc";
+                    extension = "_.doc";
                     contentType = "application/doc";
                     break;
                 case "excelfile":
-                    regdname = "_.xls";
+                    extension = "_.xls";
                     contentType = "application/ms-excel";
                     break;
                 case "pdffile":
-                    regdname = "_.pdf";
+                    extension = "_.pdf";
                     contentType = "application/pdf";
                     break;
             }
             Response.ClearContent();
             Response.Buffer = true;
-            Response.AddHeader("content-disposition", string.Format("attachment; filename={0}", "WorkHourReport" + regdname));
+            Response.AddHeader("content-disposition", string.Format("attachment; filename={0}", "WorkHourReport" + extension));
             Response.ContentType = contentType;
             // Both export handlers call this only when a report is stored.
-            DataTable dt11 = (DataTable)this.ViewState["dt"];
+            DataTable reportTable = (DataTable)this.ViewState["dt"];
 
             string tab = string.Empty;
             // Writes tab-separated text; the .xls name and content type only make Excel open it,
             // and values holding tabs or newlines will shift the columns.
-            foreach (DataColumn dc in dt11.Columns)
+            foreach (DataColumn dc in reportTable.Columns)
             {
                 Response.Write(tab + dc.ColumnName);
                 tab = "\t";
             }
             Response.Write("\n");
-            foreach (DataRow row in dt11.Rows)
+            foreach (DataRow row in reportTable.Rows)
             {
                 tab = "";
-                for (int i = 0; i < dt11.Columns.Count; i++)
+                for (int i = 0; i < reportTable.Columns.Count; i++)
                 {
                     Response.Write(tab + Convert.ToString(row[i]));
                     tab = "\t";
@@ -247,8 +246,8 @@ namespace JalmeRia
             //adding header
             HeaderFooter header = new HeaderFooter(
             new Phrase(System.Environment.NewLine + name), false);
-            header.Border = 1;
-            header.Alignment = 1;
+            header.Border = iTextSharp.text.Rectangle.TOP_BORDER;
+            header.Alignment = Element.ALIGN_CENTER;
             document.Header = header;
             //opening the document for adding pdf content
             document.Open();
@@ -263,10 +262,9 @@ namespace JalmeRia
             {
                 //Header
                 Cell cell = new Cell();
-                Chunk chunk = new Chunk();
                 cell.BackgroundColor = new BaseColor(ColorTranslator.FromHtml("#99ffcc"));
                 iTextSharp.text.Font font = FontFactory.GetFont(FontFactory.HELVETICA, 14, iTextSharp.text.Font.BOLD, BaseColor.Black);
-                chunk = new Chunk(dts.Columns[i].ColumnName, font);
+                Chunk chunk = new Chunk(dts.Columns[i].ColumnName, font);
                 cell.Add(chunk);
                 datatable.AddCell(cell);
             }
